@@ -10,8 +10,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextId;
-        int id = ++nextId;
         internal bool destroyedSelf;
         public string name;
 
@@ -26,14 +24,7 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public override int GetHashCode() => id;
-
-        internal Object Clone()
-        {
-            var copy = (Object)MemberwiseClone();
-            copy.id = ++nextId;
-            return copy;
-        }
+        internal Object Clone() => (Object)MemberwiseClone();
 
         public static void Destroy(Object obj) => Runtime.destroyQueue.Add(obj);
 
