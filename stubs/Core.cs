@@ -36,7 +36,7 @@ namespace UnityEngine
 
         public static T FindFirstObjectByType<T>() where T : Component => Runtime.Live<T>().FirstOrDefault();
 
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Component => Runtime.Live<T>().ToArray();
+        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Component => Runtime.Live<T>();
     }
 
     public enum FindObjectsSortMode { None }
@@ -242,7 +242,7 @@ namespace UnityEngine
             gameObject.destroyedSelf = true;
         }
 
-        internal static IEnumerable<T> Live<T>() =>
+        internal static T[] Live<T>() =>
             scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
         static void RunStarts()
