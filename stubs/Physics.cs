@@ -58,7 +58,7 @@ namespace UnityEngine
         internal static void Step()
         {
             float dt = Time.deltaTime;
-            var boxes = Runtime.Live<BoxCollider2D>().ToList();
+            var boxes = Runtime.Live<BoxCollider2D>();
             foreach (var body in Runtime.Live<Rigidbody2D>())
             {
                 body.linearVelocity += body.force * (dt / body.mass) + gravity * (body.gravityScale * dt);
@@ -79,8 +79,8 @@ namespace UnityEngine
 
             var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             var entered = new List<(BoxCollider2D, BoxCollider2D)>();
-            for (int i = 0; i < boxes.Count; i++)
-                for (int j = i + 1; j < boxes.Count; j++)
+            for (int i = 0; i < boxes.Length; i++)
+                for (int j = i + 1; j < boxes.Length; j++)
                 {
                     var pair = (boxes[i], boxes[j]);
                     if ((pair.Item1.isTrigger || pair.Item2.isTrigger) && pair.Item1.Overlaps(pair.Item2) && now.Add(pair) && !touching.Contains(pair))
