@@ -22,6 +22,8 @@ public static class Game
     public static int scene;
     /// <summary>The game scene's input actions, by the command that drives them.</summary>
     public static readonly Dictionary<string, InputAction> actions = new();
+    /// <summary>The project-wide input action assets: made once a program start, they outlive the scenes.</summary>
+    static readonly Dictionary<string, InputActionReference> references = new();
     /// <summary>The enemy types' assets, in the order of EnemyScriptObj.enemyType.</summary>
     public static EnemyScriptObj[] types;
     static GameObject attackBox;
@@ -39,6 +41,7 @@ public static class Game
     public static void Start(int index)
     {
         Application.isQuitting = false;
+        references.Clear();
         SceneManager.names = new[] { "MainMenu", "GameScene", "DeathScene", "WinScene" };
         SceneManager.build = Build;
         SceneManager.LoadScene(index);
@@ -183,7 +186,7 @@ public static class Game
         foreach (var (field, command) in new[] { ("moveAction", "move"), ("generalAttack", "attack"), ("fTiltPC", "ftilt"),
                      ("dTiltPC", "dtilt"), ("uTiltPC", "utilt"), ("gamepadTilts", "stick"), ("switchMode", "switch") })
         {
-            var reference = new InputActionReference();
+            var reference = references.TryGetValue(command, out var made) ? made : references[command] = new InputActionReference();
             Set(player, (field, reference));
             actions[command] = reference.action;
         }

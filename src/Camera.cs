@@ -36,6 +36,7 @@ public class Camera : MonoBehaviour
             coroutineActive = true;
             cameraSpeedMaxxed = false;
             speed = startSpeed;
+            speedIncrease = 0;
             StartCoroutine(CameraAlign());
         }
     }

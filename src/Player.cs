@@ -91,6 +91,16 @@ public class Player : MonoBehaviour
         atkCollider = transform.GetChild(0).transform.GetChild(0).gameObject;
     }
 
+    void OnDestroy()
+    {
+        // The actions outlive the scene, so a destroyed player takes its callbacks back off them.
+        generalAttack.action.started -= Attack;
+        fTiltPC.action.started -= FTilAction;
+        dTiltPC.action.started -= DTilAction;
+        uTiltPC.action.started -= UTilAction;
+        switchMode.action.started -= SwitchMode;
+    }
+
     void Update()
     {
         // Starts a new Death coroutine every frame while health is at 0, until the scene changes.

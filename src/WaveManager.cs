@@ -23,6 +23,7 @@ public class WaveManager : MonoBehaviour
     private List<List<EnemyScriptObj>> waves = new List<List<EnemyScriptObj>>();
 
     private int i = 0;
+    bool waveSpawning;
     
     public GameObject enemyCopy;
 
@@ -51,19 +52,26 @@ public class WaveManager : MonoBehaviour
 
     void Update()
     {
-        // Starts a new coroutine every frame; each waits until no Enemy remains in the scene.
-        StartCoroutine(Waves());
+        // Starts the next wave's coroutine once the last wave's enemies are all in; it waits until
+        // no Enemy remains in the scene.
+        if (waveSpawning == false)
+        {
+            waveSpawning = true;
+            StartCoroutine(Waves());
+        }
     }
 
     IEnumerator SpawnWave(List<EnemyScriptObj> wave)
     {
         camera.waveActive = true;
+        waveSpawning = wave.Count > 0;
         for (int i = 0; i < wave.Count; i++)
         {
             // Writes onto the prefab asset before instantiating, so each copy starts with wave[i]
             // in its Enemy.
             enemyCopy.GetComponentInChildren<Enemy>().enemyData = wave[i];
             Instantiate(enemyCopy, transform.position, Quaternion.identity);
+            waveSpawning = i < wave.Count - 1;
             
             // Enemies spawn one at a time, timeBetweenEnemySpawns apart.
             yield return new WaitForSeconds(timeBetweenEnemySpawns);

@@ -277,8 +277,11 @@ public class JobTests
             {
                 Game.Do("wait 0.9");
                 Assert.Single(Enemies);
+                // Wave 6's first enemy goes before its second is in: the next wave waits for that one.
+                if (wave == 6) Kill(Enemies[0]);
                 Game.Do("wait 0.2");
-                Assert.Same(expected[1], Enemies[1].enemyData);
+                Assert.Same(expected[1], Enemies.Last().enemyData);
+                Assert.Equal(wave == 6 ? 1 : 2, Enemies.Length);
             }
             Game.Frame();
             foreach (var enemy in Enemies) Game.Set(enemy, ("health", 0f));
@@ -286,6 +289,12 @@ public class JobTests
             Game.Frame();
         }
         Assert.Equal(3, Game.scene);
+        // A new game from the menu: only its own player answers the actions.
+        Game.Do("back");
+        Game.Do("click 0");
+        Game.Frame();
+        Game.Do("attack");
+        Assert.Equal(new[] { "playMeatyChomp" }, Sounds);
     }
 
     [Fact]
