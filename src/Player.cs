@@ -77,11 +77,11 @@ public class Player : MonoBehaviour
         generalAttack.action.Enable();
         generalAttack.action.started += Attack;
         fTiltPC.action.Enable();
-        fTiltPC.action.started += FTilAction;
+        fTiltPC.action.started += FTiltAction;
         dTiltPC.action.Enable();
-        dTiltPC.action.started += DTilAction;
+        dTiltPC.action.started += DTiltAction;
         uTiltPC.action.Enable();
-        uTiltPC.action.started += UTilAction;
+        uTiltPC.action.started += UTiltAction;
         
         switchMode.action.Enable();
         switchMode.action.started += SwitchMode;
@@ -95,9 +95,9 @@ public class Player : MonoBehaviour
     {
         // The actions outlive the scene, so a destroyed player takes its callbacks back off them.
         generalAttack.action.started -= Attack;
-        fTiltPC.action.started -= FTilAction;
-        dTiltPC.action.started -= DTilAction;
-        uTiltPC.action.started -= UTilAction;
+        fTiltPC.action.started -= FTiltAction;
+        dTiltPC.action.started -= DTiltAction;
+        uTiltPC.action.started -= UTiltAction;
         switchMode.action.started -= SwitchMode;
     }
 
@@ -250,17 +250,17 @@ public class Player : MonoBehaviour
             DTilt();
         }
     }
-    void FTilAction(InputAction.CallbackContext context)
+    void FTiltAction(InputAction.CallbackContext context)
     {
         FTilt();
     }
 
-    void UTilAction(InputAction.CallbackContext context)
+    void UTiltAction(InputAction.CallbackContext context)
     {
         UTilt();
     }
 
-    void DTilAction(InputAction.CallbackContext context)
+    void DTiltAction(InputAction.CallbackContext context)
     {
         DTilt();
     }
