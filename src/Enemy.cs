@@ -143,7 +143,7 @@ public class Enemy : MonoBehaviour
             // Pushes away from the hitter's parent plus an upward bias, normalized to magnitude 2
             // each frame.
             GetComponent<Rigidbody2D>().AddForce(
-                (((transform.position - other.gameObject.transform.parent.transform.position) *
+                (((transform.position - other.gameObject.transform.parent.position) *
                   (1 + enemyKbTimer) +
                   (Vector3.up * 2)).normalized * 2f), ForceMode2D.Force);
             enemyKbTimer += Time.deltaTime;

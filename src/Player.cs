@@ -43,7 +43,6 @@ public class Player : MonoBehaviour
         }
         set
         {
-            health = value;
             health = Mathf.Clamp(value, 0f, maxHealth);
         }
     }
@@ -88,7 +87,7 @@ public class Player : MonoBehaviour
         
 
         // Attack collider is the first child of the first child.
-        atkCollider = transform.GetChild(0).transform.GetChild(0).gameObject;
+        atkCollider = transform.GetChild(0).GetChild(0).gameObject;
     }
 
     void OnDestroy()
@@ -132,7 +131,7 @@ public class Player : MonoBehaviour
     private void FixedUpdate()
     {
         // Circle of radius 0.35 from 0.5 above the pivot, cast 0.35 down, checks for ground.
-        if (Physics2D.CircleCast((Vector2)(transform.position + new Vector3(0, 0.5f, 0)), 0.35f, Vector2.down, 0.35f, whatIsGround))
+        if (Physics2D.CircleCast(transform.position + new Vector3(0, 0.5f, 0), 0.35f, Vector2.down, 0.35f, whatIsGround))
         {
             isGrounded = true;
         }
