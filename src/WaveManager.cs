@@ -22,7 +22,7 @@ public class WaveManager : MonoBehaviour
 
     private List<List<EnemyScriptObj>> waves = new List<List<EnemyScriptObj>>();
 
-    private int i = 0;
+    private int waveIndex = 0;
     bool waveSpawning;
     
     public GameObject enemyCopy;
@@ -87,10 +87,10 @@ public class WaveManager : MonoBehaviour
         }
         
         camera.waveActive = false;
-        StartCoroutine(SpawnWave(waves[i]));
-        i++;
+        StartCoroutine(SpawnWave(waves[waveIndex]));
+        waveIndex++;
         // Win fires as soon as the final wave begins spawning, not when it is cleared.
-        if (i == waves.Count)
+        if (waveIndex == waves.Count)
         {
             Win();
         }
