@@ -1,10 +1,10 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Button handler that returns to build index 0.
 /// </summary>
-public class WinDeathSceneManager : UnityEngine.MonoBehaviour
+public class WinDeathSceneManager : MonoBehaviour
 {
     public void BackToMenuBtn()
     {
