@@ -1,5 +1,5 @@
-using System;
 using UnityEngine;
+using UnityEngine.Video;
 
 /// <summary>
 /// Spawns copies of the assigned prefab before quitting the application.
@@ -35,6 +35,6 @@ public class closeGame : MonoBehaviour
     void vid()
     {
         // Plays the first VideoPlayer found in the scene; throws if none exists.
-        UnityEngine.Object.FindFirstObjectByType<UnityEngine.Video.VideoPlayer>().GetComponent<UnityEngine.Video.VideoPlayer>().Play();
+        FindFirstObjectByType<VideoPlayer>().GetComponent<VideoPlayer>().Play();
     }
 }
